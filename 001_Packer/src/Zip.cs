@@ -47,7 +47,7 @@ namespace Packer {
                 // The code page is set before opening so entry names decode with the system's
                 // default code page; it is static and applies to every ZipFile opened in the
                 // process.
-                ZipConstants.DefaultCodePage = System.Text.Encoding.Default.CodePage;
+                ZipStrings.CodePage = System.Text.Encoding.Default.CodePage;
                 //打开压缩文件
                 zf = new ZipFile(strTheZipFilePath);
             } catch (Exception ex) {
@@ -69,7 +69,7 @@ namespace Packer {
         /// <param name="strThePassword">解压密码</param>
         public Zip(FileStream TheZipFileStream, string strThePassword = "") {
             try {
-                ZipConstants.DefaultCodePage = System.Text.Encoding.Default.CodePage;
+                ZipStrings.CodePage = System.Text.Encoding.Default.CodePage;
                 //打开压缩文件
                 zf = new ZipFile(TheZipFileStream);
             } catch (Exception ex) {
@@ -89,7 +89,7 @@ namespace Packer {
         public Zip(byte[] TheZipData, string strThePassword = "") {
             try {
                 Stream FileStream = new MemoryStream(TheZipData);
-                ZipConstants.DefaultCodePage = System.Text.Encoding.Default.CodePage;
+                ZipStrings.CodePage = System.Text.Encoding.Default.CodePage;
                 //打开压缩文件
                 zf = new ZipFile(FileStream);
             } catch (Exception ex) {
