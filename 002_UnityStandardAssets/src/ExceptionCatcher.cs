@@ -62,6 +62,7 @@ public class ExceptionCatcher  : MonoBehaviour
 			string urlEncodeCondition = UrlEncode(string.Format("{0} : {1}", condition, stackTrace));
 			string url = string.Format(SEND_ADDRESS, -1, urlEncodeCondition);
 			WebRequest request = WebRequest.Create(url);
+			request.BeginGetResponse(null, null);
 		}//if(type==
 	}
 	

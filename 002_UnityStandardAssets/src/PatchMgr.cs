@@ -1144,6 +1144,7 @@ public class PatchMgr : MonoBehaviour
         }
         else
         {
+            digit = nTheByte;
             result = "byte";
         }
 

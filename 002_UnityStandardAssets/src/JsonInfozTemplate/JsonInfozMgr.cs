@@ -37,7 +37,7 @@ namespace JsonInfozTemplate
 
         /// <summary>
         /// US, GB, CA and any country without its own case return the English text. Several
-        /// countries share a column: ES, PE and MX use ESP, and BR and PT use POR.
+        /// countries share a column: ES, PE and MX use ESP, BR and PT use POR, and ID and MY use INA.
         /// </summary>
         public string GetString(COUNTRY nTheLang)
         {
@@ -88,11 +88,7 @@ namespace JsonInfozTemplate
                 case COUNTRY.CN:
                     return szString_CHN;
 
-                // ID reads the IND column and MY reads the INA column.
                 case COUNTRY.ID:
-                    return szString_IND;
-
-
                 case COUNTRY.MY:
                     return szString_INA;
                     
