@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using MovementEffects;
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,3 @@
-using MovementEffects;
 using UnityEngine;
 using UnityStandardAssets.Water;
 using Xunit;
