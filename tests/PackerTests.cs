@@ -64,7 +64,7 @@ public class PackerTests
     }
 
     [Fact]
-    public void GetFile_NormalisesTheName_AndAWrongPasswordGivesNullAndAnError()
+    public void GetFile_NormalisesTheName_AndAWrongPasswordFailsWithAnError()
     {
         using (Packer.Zip pZip = new Packer.Zip(MakeZip(null, "data/a.txt")))
             Assert.Equal("content of data/a.txt", Encoding.UTF8.GetString(pZip.GetFile(".\\DATA\\A.txt")));
@@ -76,7 +76,10 @@ public class PackerTests
             Assert.Equal("content of secret.txt", Encoding.UTF8.GetString(pZip.GetFile("secret.txt")));
         Assert.Empty(lstErrors);
         using (Packer.Zip pZip = new Packer.Zip(arrLocked, "wrong"))
+        {
             Assert.Null(pZip.GetFile("secret.txt"));
-        Assert.Single(lstErrors);
+            Assert.False(pZip.ExtractAllTo(NewFolder()));
+        }
+        Assert.Equal(2, lstErrors.Count);
     }
 }

@@ -193,31 +193,38 @@ namespace Packer {
             if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) && !basePath.EndsWith(Path.AltDirectorySeparatorChar.ToString())) {
                 basePath += Path.DirectorySeparatorChar;
             }
-            foreach (ZipEntry zipEntry in zf) {
-                if (zipEntry.IsFile) {
-                    //找到一个文件
-                    string name = zipEntry.Name;
-                    string fileFullName = Path.Combine(strTheToPath, name);
-                    string entryFullPath = Path.GetFullPath(Path.Combine(basePath, name));
-                    // Entries whose resolved path falls outside the target folder are reported
-                    // through OnErr and skipped, and the loop goes on with the next entry.
-                    if (!entryFullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase)) {
-                        OnErr?.Invoke("Entry path is outside the target directory: " + name);
-                        continue;
-                    }
-                    Stream zipStream = zf.GetInputStream(zipEntry);
-                    //根据文件夹名称创建文件夹
-                    string directoryName = Path.GetDirectoryName(fileFullName);
-                    byte[] buffer = new byte[4096];//4k缓冲
-                    // The directory name is empty for a file directly in the current folder, and
-                    // then no folder is created.
-                    if (directoryName.Length > 0) {
-                        Directory.CreateDirectory(directoryName);
-                    }
-                    using (FileStream streamWriter = File.Create(fileFullName)) {
-                        StreamUtils.Copy(zipStream, streamWriter, buffer);
+            // An entry that cannot be read or written (a wrong password, a damaged archive) is
+            // reported through OnErr and the extraction stops with false.
+            try {
+                foreach (ZipEntry zipEntry in zf) {
+                    if (zipEntry.IsFile) {
+                        //找到一个文件
+                        string name = zipEntry.Name;
+                        string fileFullName = Path.Combine(strTheToPath ?? string.Empty, name);
+                        string entryFullPath = Path.GetFullPath(Path.Combine(basePath, name));
+                        // Entries whose resolved path falls outside the target folder are reported
+                        // through OnErr and skipped, and the loop goes on with the next entry.
+                        if (!entryFullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase)) {
+                            OnErr?.Invoke("Entry path is outside the target directory: " + name);
+                            continue;
+                        }
+                        Stream zipStream = zf.GetInputStream(zipEntry);
+                        //根据文件夹名称创建文件夹
+                        string directoryName = Path.GetDirectoryName(fileFullName);
+                        byte[] buffer = new byte[4096];//4k缓冲
+                        // The directory name is empty for a file directly in the current folder, and
+                        // then no folder is created.
+                        if (directoryName.Length > 0) {
+                            Directory.CreateDirectory(directoryName);
+                        }
+                        using (FileStream streamWriter = File.Create(fileFullName)) {
+                            StreamUtils.Copy(zipStream, streamWriter, buffer);
+                        }
                     }
                 }
+            } catch (Exception ex) {
+                OnErr?.Invoke(ex.ToString());
+                return false;
             }
             // Returns true even when some entries were skipped for lying outside the target
             // folder.
