@@ -35,6 +35,27 @@ public class PatchMgrTests
     }
 
     [Fact]
+    public void AFailedOrAlteredDownload_IsNotWritten_AndTheVersionIsNotRecorded()
+    {
+        using (TestScene.StartCdn(1, out string szCdn))
+        {
+            File.Delete(Path.Combine(szCdn, "UDP.gdl"));
+            File.WriteAllBytes(Path.Combine(szCdn, "HIS2.gdl"), new byte[] { 1, 2, 3 });
+            string szData = TestScene.NewDataPath();
+            PatchMgr pMgr = StartPatch(out GameObject pScene);
+            pMgr.m_bCanDownload = true;
+
+            TestScene.RunFrames(() => pMgr.m_bPatchFinish);
+
+            Assert.False(File.Exists(Path.Combine(szData, "res", "UDP.gdl")));
+            Assert.False(File.Exists(Path.Combine(szData, "res", "HIS2.gdl")));
+            Assert.Equal(Cdn.GDL_NAMES.Length - 2, Directory.GetFiles(Path.Combine(szData, "res")).Length);
+            Assert.Equal(0, PlayerPrefs.GetInt("LastestVersion", 0));
+            TestScene.Destroy(pScene, pMgr.transform.parent.gameObject);
+        }
+    }
+
+    [Fact]
     public void AnApkBelowTheLimitVersion_OpensTheInstallUrlAndQuits()
     {
         using (TestScene.StartCdn(2, out _))

@@ -775,6 +775,8 @@ public class PatchMgr : MonoBehaviour
         System.Net.WebResponse response = request.GetResponse();
         System.IO.StreamReader sr = new System.IO.StreamReader(response.GetResponseStream());
         string szJsonString = sr.ReadToEnd();
+        sr.Close();
+        response.Close();
 
         m_pPatch = new Patch();
         m_bIsService = m_pPatch.IsService();
@@ -922,6 +924,9 @@ public class PatchMgr : MonoBehaviour
         if (null != m_lblState)
             m_lblState.text = "Preparing to take off...";
 
+        // PatchApply clears this when a file fails; only a patch with no failure is recorded.
+        m_bPatchResult = true;
+
         foreach (var TheFI in lstTempPatchz)
         {
             m_lstPersistentDataz.Add(TheFI.filename, TheFI);
@@ -962,7 +967,7 @@ public class PatchMgr : MonoBehaviour
         for (int i = 0; i < lstTempDLLz.Count; ++i)
         {
             _FileInfo pTheFileInfo = lstTempDLLz[i];
-            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTheFileInfo));
+            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTheFileInfo), pTheFileInfo);
             nTempIdx++;
 
             while (iTempPatchApply.MoveNext())
@@ -984,7 +989,7 @@ public class PatchMgr : MonoBehaviour
 
         if (null != pTempInfozInfo)
         {
-            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTempInfozInfo));
+            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTempInfozInfo), pTempInfozInfo);
             nTempIdx++;
 
             while (iTempPatchApply.MoveNext())
@@ -1008,7 +1013,7 @@ public class PatchMgr : MonoBehaviour
         for (int i = 0; i < lstTempDownloadz.Count; ++i)
         {
             _FileInfo pTheFileInfo = lstTempDownloadz[i];
-            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTheFileInfo));
+            iTempPatchApply = PatchApply(m_pPatch.GetFullUrl(pTheFileInfo), pTheFileInfo);
             nTempIdx++;
          
             while (iTempPatchApply.MoveNext())
@@ -1031,7 +1036,7 @@ public class PatchMgr : MonoBehaviour
 
                 if (null != m_txr_DrabetiaLogo)
                 {
-                    Sprite sprLogoPNG = Resources.Load("HIS2Logo_Icon_3") as Sprite;
+                    Sprite sprLogoPNG = Resources.Load<Sprite>("HIS2Logo_Icon_3");
                     m_txr_DrabetiaLogo.nextSprite = sprLogoPNG;
                 }
 
@@ -1051,8 +1056,11 @@ public class PatchMgr : MonoBehaviour
             }
         }
 
-        m_nPatchVersion = m_pPatch.LastestVersion();
-        PlayerPrefs.SetInt("LastestVersion", m_nPatchVersion);
+        if (m_bPatchResult)
+        {
+            m_nPatchVersion = m_pPatch.LastestVersion();
+            PlayerPrefs.SetInt("LastestVersion", m_nPatchVersion);
+        }
 
         foreach(var TheLabel in m_lstFamousSayingz)
         {
@@ -1078,7 +1086,7 @@ public class PatchMgr : MonoBehaviour
         yield break;
     }
 
-    IEnumerator<float> PatchApply(string szTheUrl)
+    IEnumerator<float> PatchApply(string szTheUrl, _FileInfo TheFI)
     {
         StringBuilder pTempStringBuilder = new StringBuilder();
         using (WWW pTheWWW = new WWW(szTheUrl))
@@ -1087,6 +1095,14 @@ public class PatchMgr : MonoBehaviour
                 yield return pTheWWW.progress;
 
             yield return 0;
+
+            // A failed download, or one whose bytes are not the manifest's, is not written.
+            if (!string.IsNullOrEmpty(pTheWWW.error) || TheFI.checksum != GetMd5Hash(pTheWWW.bytes))
+            {
+                Debug.LogWarning(string.Format("Patch file not applied : {0} {1}", szTheUrl, pTheWWW.error ?? "checksum mismatch"));
+                m_bPatchResult = false;
+                yield break;
+            }
 
             Uri pTempUri = new Uri(szTheUrl);
             string szTempFullPath = Path.Combine(Application.persistentDataPath, "res");

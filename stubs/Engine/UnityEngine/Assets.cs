@@ -82,6 +82,8 @@ namespace UnityEngine
         public float progress => isDone ? 1f : m_fProgress;
         /// <summary>Empty when the download failed; the failure is written to standard error.</summary>
         public byte[] bytes => m_pDownload.Result;
+        /// <summary>Null, or why the download failed.</summary>
+        public string error { get; private set; }
 
         public void Dispose() { }
 
@@ -108,6 +110,7 @@ namespace UnityEngine
             }
             catch (WebException ex)
             {
+                error = ex.Message;
                 Console.Error.WriteLine("WWW " + szUrl + ": " + ex.Message);
                 return Array.Empty<byte>();
             }
