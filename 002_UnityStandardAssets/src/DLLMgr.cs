@@ -96,6 +96,8 @@ public class DLLMgr
     private IEnumerator<float> _LoadDLL()
     {
         Debug.Log("Dll Coruntine start");
+        // A coroutine runs on the main thread and reads the path itself; the thread is handed it.
+        m_szPersistentDataPath = Application.persistentDataPath;
 
         yield return 0.0f;
         LoadDLLFromFile("ch.sycoforge.Decal.gdl");
@@ -220,11 +222,19 @@ public class DLLMgr
         Debug.LogFormat("Load DLL : {0}", szTheFileName);
         byte[] byteTheDLL = null;
         string szTheDLLPath = string.Format(HIS2_RES_PATH, m_szPersistentDataPath, szTheFileName);
-        using (FileStream pTheStream = new FileStream(szTheDLLPath, FileMode.Open, FileAccess.Read))
+        // A file that is missing or cannot be loaded is reported, and the next one is loaded.
+        try
         {
-            byteTheDLL = new byte[pTheStream.Length];
-            pTheStream.Read(byteTheDLL, 0, (int)pTheStream.Length);
-            LoadAssembly(szTheFileName, H2Cryptor.Cryptor.Decrypt(byteTheDLL));
+            using (FileStream pTheStream = new FileStream(szTheDLLPath, FileMode.Open, FileAccess.Read))
+            {
+                byteTheDLL = new byte[pTheStream.Length];
+                pTheStream.Read(byteTheDLL, 0, (int)pTheStream.Length);
+                LoadAssembly(szTheFileName, H2Cryptor.Cryptor.Decrypt(byteTheDLL));
+            }
+        }
+        catch (System.Exception ex)
+        {
+            Debug.LogError(string.Format("Load DLL failed : {0}\n{1}", szTheFileName, ex));
         }
     }
 
@@ -411,7 +421,7 @@ public class DLLMgr
     {
         if (!m_dicAssembly.ContainsKey(szTheDLLName))
             return null;
-        return (System.Type)m_dicAssembly[szTheDLLName].GetType(szTheTypeName);
+        return (System.Type)m_dicAssembly[szTheDLLName]?.GetType(szTheTypeName);
     }
 
     /**
