@@ -145,6 +145,7 @@ public class InitScript : MonoBehaviour
 			yield return 0.0f;
 		}
 		System.Type pTempType = null;
+		bool bTempGameStarted = false;
 		if(lbl_State_Text != null)
 		{
 			lbl_State_Text.text = "Game will be start soon...";
@@ -172,17 +173,19 @@ public class InitScript : MonoBehaviour
 			if (pStartInstance != null)
 			{
 				pStartInstance.Invoke(null, arrArgs);
+				bTempGameStarted = true;
 			}
 		}
 		
-		GameObject.Destroy(m_pPatchMgr.gameObject);
+		GameObject.Destroy(m_pPatchMgr.transform.parent.gameObject);
 		GameObject.Destroy(m_pPatchMgr);
 		
 		yield return 0.0f;
 
 		//SystemInit 이 처리되어 PlayerPrefs 에 준비 값이 기록될 때까지 기다린다.
+		// Only a started game records it: without GameMgr.CreateInstance there is nothing to wait for.
 		int nTempValue = 0;
-		while(nTempValue == 0)
+		while(bTempGameStarted && nTempValue == 0)
 		{
 			nTempValue = PlayerPrefs.GetInt(DLL_SCRIPT_READY_CHECK, 0);
 			yield return 0.0f;
