@@ -33,13 +33,12 @@ namespace H2Cryptor
         private static byte[] EncryptByte(byte[] input)
         {
             ICryptoTransform encryptor = algorithm.CreateEncryptor();
-            byte[] source = input;
 
             using (MemoryStream ms = new MemoryStream())
             {
                 using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
                 {
-                    cs.Write(source, 0, source.Length);
+                    cs.Write(input, 0, input.Length);
                     // Close flushes the final padded block, so reading ms before it would drop
                     // that block.
                     cs.Close();
@@ -50,14 +49,13 @@ namespace H2Cryptor
         }
         private static byte[] DecryptByte(byte[] input)
         {
-            ICryptoTransform encryptor = algorithm.CreateDecryptor();
-            byte[] source = input;
+            ICryptoTransform decryptor = algorithm.CreateDecryptor();
 
             using (MemoryStream ms = new MemoryStream())
             {
-                using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
+                using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                 {
-                    cs.Write(source, 0, source.Length);
+                    cs.Write(input, 0, input.Length);
                     cs.Close();
 
                     return ms.ToArray();
