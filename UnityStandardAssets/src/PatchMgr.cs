@@ -812,12 +812,12 @@ public class PatchMgr : MonoBehaviour
 
     private void SetActiveFamousSaying(int nTheIdx)
     {
-        int Temp = 0;
+        int nTempIdx = 0;
         foreach(var TheLabel in m_lstFamousSayingz)
         {
-            TheLabel.gameObject.SetActive(Temp == nTheIdx);
+            TheLabel.gameObject.SetActive(nTempIdx == nTheIdx);
 
-            ++Temp;
+            ++nTempIdx;
         }
     }
 
@@ -835,11 +835,8 @@ public class PatchMgr : MonoBehaviour
         if (TempAsset.bytes.Length != TheFI.size)
             return false;
 
-        byte[] bytes = null;
         if (TheFI.checksum != GetMd5Hash(TempAsset.bytes))
             return false;
-
-        bytes = TempAsset.bytes;
 
         return true;
     }
@@ -914,12 +911,7 @@ public class PatchMgr : MonoBehaviour
         _FileInfo pTempInfozInfo = null;
         List<_FileInfo> lstTempDownloadz = new List<_FileInfo>();
 
-        FileInfo pTempFileInfo = null;
-        string szTempFullPath = string.Empty;
-
         int nTempTotalSize = 0;
-
-        GameObject TempGO = null;
 
         if (null != m_lblState)
             m_lblState.text = "Preparing to take off...";
@@ -1088,7 +1080,6 @@ public class PatchMgr : MonoBehaviour
 
     IEnumerator<float> PatchApply(string szTheUrl, _FileInfo TheFI)
     {
-        StringBuilder pTempStringBuilder = new StringBuilder();
         using (WWW pTheWWW = new WWW(szTheUrl))
         {
             while (!pTheWWW.isDone)
@@ -1145,26 +1136,26 @@ public class PatchMgr : MonoBehaviour
 
     string GetFileSize(int nTheByte)
     {
-        float digit = 0f;
-        string result = string.Empty;
+        float size = 0f;
+        string unit = string.Empty;
 
         if (nTheByte > 1048576)
         {
-            digit = nTheByte / 1048576f;
-            result = "MB";
+            size = nTheByte / 1048576f;
+            unit = "MB";
         }
         else if (nTheByte > 1024)
         {
-            digit = nTheByte / 1024f;
-            result = "KB";
+            size = nTheByte / 1024f;
+            unit = "KB";
         }
         else
         {
-            digit = nTheByte;
-            result = "byte";
+            size = nTheByte;
+            unit = "byte";
         }
 
-        return string.Format("{0:0.##}{1}", digit, result);
+        return string.Format("{0:0.##}{1}", size, unit);
     }
 
     string GetMd5Hash(Stream pTheStream)
