@@ -88,10 +88,10 @@ namespace Packer {
         /// <param name="strThePassword">解压密码</param>
         public Zip(byte[] TheZipData, string strThePassword = "") {
             try {
-                Stream FileStream = new MemoryStream(TheZipData);
+                Stream TheZipDataStream = new MemoryStream(TheZipData);
                 ZipStrings.CodePage = System.Text.Encoding.Default.CodePage;
                 //打开压缩文件
-                zf = new ZipFile(FileStream);
+                zf = new ZipFile(TheZipDataStream);
             } catch (Exception ex) {
                 OnErr?.Invoke(ex.ToString());
                 return;

@@ -421,7 +421,7 @@ public class DLLMgr
     {
         if (!m_dicAssembly.ContainsKey(szTheDLLName))
             return null;
-        return (System.Type)m_dicAssembly[szTheDLLName]?.GetType(szTheTypeName);
+        return m_dicAssembly[szTheDLLName]?.GetType(szTheTypeName);
     }
 
     /**
@@ -446,9 +446,7 @@ public class DLLMgr
             sb.Append(byteData[inum_].ToString("x2"));
             sb.Append(byteData2[inum_].ToString("x2"));
         }
-        string szData_ = sb.ToString().Substring(8, 16);
-
-        return szData_;
+        return sb.ToString().Substring(8, 16);
     }
 
     private static bool m_bApplicationQuit = false;
